@@ -44,7 +44,7 @@ namespace BelriZo
             // unchanged.
             parts[0] = parts[0] + "api";
 
-            string newHost = string.Join('.', parts);
+            string newHost = string.Join(".", parts);
             string appApiUrl = new UriBuilder(baseUri) { Host = newHost }.Uri.ToString();
 
             Cache.SetApi(appApiUrl);
@@ -72,6 +72,7 @@ namespace BelriZo
 
         private void messageReceived(string msg)
         {
+            _ = TelephoneManager.Add(msg);
         }
 
         // Start global keyboard hook after form loads
@@ -297,7 +298,7 @@ namespace BelriZo
                 // indexing throws before Cancel is set and navigation goes ahead.
                 if (url.ToLower().Contains("store") && url.ToLower().Contains("data"))
                 {
-                    var query = url.Split("data=", StringSplitOptions.None);
+                    var query = url.Split(new[] { "data=" }, StringSplitOptions.None);
                     var dataString = query[1];
 
                     //Prevent the WebView from navigating to the URL

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using static BelriZo.AppInit;
 
 namespace BelriZo
@@ -6,6 +7,16 @@ namespace BelriZo
     internal class ReceiptManager
     {
         private static readonly bool PrintingEnabled = false;
+
+        /// <summary>
+        /// Stores the receipt as the page sent it, in receipts/&lt;customerReceiptNumber&gt;.json.
+        /// </summary>
+        public void Add(string payload, ReceiptData receiptData)
+        {
+            string folder = Path.Combine(AppContext.DataFolder, "receipts");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, receiptData.receipt.customerReceiptNumber + ".json"), payload);
+        }
 
 
         public static void checkDrawer()

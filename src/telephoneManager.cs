@@ -42,7 +42,7 @@ namespace BelriZo
                 }
 
                 var client = new HttpClient();
-                client.DefaultRequestVersion = new Version(1, 1);
+                // net48 sends HTTP/1.1 by default, so no request version is set.
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
                 client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
                 client.DefaultRequestHeaders.Add("User-Agent", "POSClient");

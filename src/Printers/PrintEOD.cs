@@ -5,7 +5,8 @@ namespace BelriZo.Printers
 {
     /// <summary>
     /// Lays out the end-of-day summary on a single page. All drawing goes through the shared
-    /// xPos/yPos cursor, in the printer's default unit of hundredths of an inch.
+    /// xPos/yPos cursor, in the printer's default unit of hundredths of an inch. Text boxes are drawn
+    /// with NoClip: Mono's printing clips a layout rectangle at another scale than it draws.
     /// </summary>
     public class PrintEOD
     {
@@ -177,7 +178,7 @@ namespace BelriZo.Printers
         private void PrintCenterText(ref PrintPageEventArgs e, string data)
         {
             Rectangle textRect = new Rectangle(xPos, yPos, 300, 20);
-            StringFormat format = new StringFormat();
+            StringFormat format = new StringFormat(StringFormatFlags.NoClip);
             format.Alignment = StringAlignment.Center;
             format.LineAlignment = StringAlignment.Center;
 
@@ -205,7 +206,7 @@ namespace BelriZo.Printers
         private void PrintRightText(ref PrintPageEventArgs e, string data)
         {
             Rectangle textRect = new Rectangle(xPos, yPos, 280, 20);
-            StringFormat format = new StringFormat();
+            StringFormat format = new StringFormat(StringFormatFlags.NoClip);
             format.Alignment = StringAlignment.Far;
             format.LineAlignment = StringAlignment.Far;
 
@@ -231,7 +232,7 @@ namespace BelriZo.Printers
         private void PrintCenterText(PrintPageEventArgs e, string data)
         {
             Rectangle textRect = new Rectangle(xPos, yPos, 280, 40);
-            StringFormat format = new StringFormat();
+            StringFormat format = new StringFormat(StringFormatFlags.NoClip);
             format.Alignment = StringAlignment.Center;
             format.LineAlignment = StringAlignment.Center;
 

@@ -9,7 +9,8 @@ namespace BelriZo.Printers
 {
     /// <summary>
     /// Builds and prints one customer receipt. Create it through CreateAsync so the logo is fetched
-    /// before the synchronous PrintPage handler reads it.
+    /// before the synchronous PrintPage handler reads it. Text boxes are drawn with NoClip: Mono's
+    /// printing clips a layout rectangle at another scale than it draws, which drops their text.
     /// </summary>
     public class PrintStandard
     {
@@ -107,7 +108,7 @@ namespace BelriZo.Printers
         {
             List<string> chunks = new List<string>();
 
-            string[] words = value.Split(" ");
+            string[] words = value.Split(' ');
 
             string tmp = string.Empty;
 
@@ -454,7 +455,7 @@ namespace BelriZo.Printers
         private void PrintCenterText(ref PrintPageEventArgs e, string data)
         {
             Rectangle textRect = new Rectangle(xPos, yPos, 300, 20);
-            StringFormat format = new StringFormat();
+            StringFormat format = new StringFormat(StringFormatFlags.NoClip);
             format.Alignment = StringAlignment.Center;
             format.LineAlignment = StringAlignment.Center;
 
@@ -478,7 +479,7 @@ namespace BelriZo.Printers
         private void PrintRightText(ref PrintPageEventArgs e, string data)
         {
             Rectangle textRect = new Rectangle(xPos, yPos, 280, 20);
-            StringFormat format = new StringFormat();
+            StringFormat format = new StringFormat(StringFormatFlags.NoClip);
             format.Alignment = StringAlignment.Far;
             format.LineAlignment = StringAlignment.Far;
 
@@ -489,7 +490,7 @@ namespace BelriZo.Printers
         private void PrintTotalText(ref PrintPageEventArgs e, string data)
         {
             Rectangle textRect = new Rectangle(xPos, yPos, 280, 40);
-            StringFormat format = new StringFormat();
+            StringFormat format = new StringFormat(StringFormatFlags.NoClip);
             format.Alignment = StringAlignment.Far;
             format.LineAlignment = StringAlignment.Far;
 
@@ -500,7 +501,7 @@ namespace BelriZo.Printers
         private void PrintCenterText(PrintPageEventArgs e, string data)
         {
             Rectangle textRect = new Rectangle(xPos, yPos, 280, 40);
-            StringFormat format = new StringFormat();
+            StringFormat format = new StringFormat(StringFormatFlags.NoClip);
             format.Alignment = StringAlignment.Center;
             format.LineAlignment = StringAlignment.Center;
 
@@ -513,7 +514,7 @@ namespace BelriZo.Printers
         private void PrintOrganisationName(ref PrintPageEventArgs e)
         {
             Rectangle textRect = new Rectangle(xPos, yPos, 300, 80);
-            StringFormat format = new StringFormat();
+            StringFormat format = new StringFormat(StringFormatFlags.NoClip);
             format.Alignment = StringAlignment.Center;
             format.LineAlignment = StringAlignment.Center;
 
@@ -526,7 +527,7 @@ namespace BelriZo.Printers
         private void PrintDelivery(ref PrintPageEventArgs e, string data)
         {
             Rectangle textRect = new Rectangle(xPos, yPos, 300, 40);
-            StringFormat format = new StringFormat();
+            StringFormat format = new StringFormat(StringFormatFlags.NoClip);
             format.Alignment = StringAlignment.Center;
             format.LineAlignment = StringAlignment.Center;
 
@@ -539,7 +540,7 @@ namespace BelriZo.Printers
         private void PrintReceiptId(ref PrintPageEventArgs e, string text)
         {
             Rectangle textRect = new Rectangle(xPos, yPos, 300, 80);
-            StringFormat format = new StringFormat();
+            StringFormat format = new StringFormat(StringFormatFlags.NoClip);
             format.Alignment = StringAlignment.Center;
             format.LineAlignment = StringAlignment.Center;
 

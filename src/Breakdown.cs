@@ -1,0 +1,8 @@
+namespace BelriZo
+{
+    public class Breakdown
+    {
+        public string name { get; set; } = "";
+        public int count { get; set; } = 0;
+    }
+}

@@ -1,0 +1,7 @@
+namespace BelriZo
+{
+    public class Instruction
+    {
+        public string description { get; set; } = "";
+    }
+}

@@ -1,0 +1,8 @@
+namespace BelriZo
+{
+    public class Option
+    {
+        public int id { get; set; } = 0;
+        public string description { get; set; } = "";
+    }
+}

@@ -1,0 +1,7 @@
+namespace BelriZo
+{
+    public class Product
+    {
+        public string description { get; set; } = "";
+    }
+}

@@ -1,0 +1,7 @@
+namespace BelriZo
+{
+    public class ReceiptData
+    {
+        public Receipt receipt { get; set; } = new Receipt();
+    }
+}
