@@ -102,7 +102,8 @@ namespace BelriZo.Tests
         private static string[] Pdfs() => Directory.Exists(PdfFolder) ? Directory.GetFiles(PdfFolder, "*.pdf").OrderBy(f => f).ToArray() : new string[0];
 
         /// <summary>
-        /// Sends the message, waits for its print jobs to be done and returns the text of each new PDF.
+        /// Sends the message, waits for its print jobs to be done, sure that no error was shown, and
+        /// returns the text of each new PDF.
         /// </summary>
         private string[] Printed(string message, int expected)
         {
@@ -111,6 +112,7 @@ namespace BelriZo.Tests
             Assert.True(WaitFor(() => Pdfs().Length - before.Length >= expected, 60));
             Assert.True(_program.Idle());
             Assert.True(WaitFor(() => Run("lpstat", "-o") == "", 60));
+            Assert.Null(_program.CloseMessageBox(0.1));
             return Pdfs().Except(before).Select(pdf => Run("pdftotext", "-layout \"" + pdf + "\" -")).ToArray();
         }
     }
