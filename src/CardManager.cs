@@ -33,10 +33,8 @@ namespace BelriZo
             {
                 SaleCommand? sale = JsonSerializer.Deserialize<SaleCommand>(payload);
                 string? reply = await Task.Run(() => Exchange(JsonSerializer.Serialize(sale)));
-                receiptResponse? response = JsonSerializer.Deserialize<receiptResponse>(reply ?? "null");
-                if (response == null)
-                    throw new InvalidDataException("The card machine gave no reply.");
-
+                // No reply, or none that reads as a receiptResponse, throws and is shown below.
+                receiptResponse response = JsonSerializer.Deserialize<receiptResponse>(reply);
                 ReceiptManager.log(response);
                 _webView.CoreWebView2.PostWebMessageAsJson(JsonSerializer.Serialize(new { type = "cardTransaction", payload = response }));
             }
