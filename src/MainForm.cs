@@ -319,7 +319,7 @@ namespace BelriZo
                 payload = barcode,
                 timestamp = DateTime.UtcNow
             };
-            webView.CoreWebView2.PostWebMessageAsJson(JsonSerializer.Serialize(message));
+            webView.CoreWebView2?.PostWebMessageAsJson(JsonSerializer.Serialize(message));
         }
 
         protected override void Dispose(bool disposing)

@@ -4,5 +4,6 @@ namespace BelriZo
     {
         public int id { get; set; } = 0;
         public string description { get; set; } = "";
+        public decimal price { get; set; } = 0;
     }
 }

@@ -41,7 +41,7 @@ namespace BelriZo
                     return;
                 }
 
-                var client = new HttpClient();
+                using var client = new HttpClient();
                 // net48 sends HTTP/1.1 by default, so no request version is set.
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);
                 client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
@@ -58,7 +58,7 @@ namespace BelriZo
                 // form a valid path.
                 var url = api + "CallData/Data";
 
-                var response = await client.PostAsync(url, content);
+                using var response = await client.PostAsync(url, content);
             
                 // The body is read before the status check so that a failed request's error text
                 // can be logged.

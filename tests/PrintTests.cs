@@ -28,12 +28,12 @@ namespace BelriZo.Tests
                 organisation = new { name = "Belri Cafe", logo, address = "1 High Street", telephone = "0123 456", website = "belri.example" },
                 customerReceiptNumber = 42,
                 transactionType,
-                rows = new[]
+                rows = new object[]
                 {
-                    new { qty = 2, product = new { description = "Chicken tikka masala with pilau rice" }, price = 7.25m },
+                    new { qty = 2, product = new { description = "Chicken tikka masala with pilau rice" }, price = 7.25m, options = new[] { new { id = 1, description = "Extra hot", price = 0.5m } } },
                     new { qty = 1, product = new { description = "Naan" }, price = 2.5m },
                 },
-                total = 17m,
+                total = 18m,
                 customer = new { name = "Ann Lee", addressLines = new[] { "12 Mill Lane", "Flat 3" }, postcode = "AB1 2CD", telephone = "07700900123" },
             }
         };
@@ -47,8 +47,9 @@ namespace BelriZo.Tests
             foreach (string receipt in printed)
             {
                 Assert.Matches(@"2\s+Chicken tikka masala with\s+14\.50", receipt);
+                Assert.Matches(@"Extra hot\s+1\.00", receipt);
                 Assert.Matches(@"1\s+Naan\s+2\.50", receipt);
-                Assert.Contains("Total: 17.00", receipt);
+                Assert.Contains("Total: 18.00", receipt);
             }
         }
 

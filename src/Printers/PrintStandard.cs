@@ -230,7 +230,7 @@ namespace BelriZo.Printers
                         List<string> optionChunks = GetChunks(option.description);
 
                         PrintLine(ref e, optionChunks.First(), xPos + 25, yPos);
-                        PrintRightText(ref e, Formatter.FormatPrice(row.price * row.qty));
+                        PrintRightText(ref e, Formatter.FormatPrice(option.price * row.qty));
 
                         PrintLine(ref e, "");
 
