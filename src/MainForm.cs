@@ -201,14 +201,14 @@ namespace BelriZo
                     {
                         PropertyNameCaseInsensitive = true
                     };
-                    EOD? eoDData = JsonSerializer.Deserialize<EOD>(payload, options);
-                    if (eoDData == null)
+                    EOD? eodData = JsonSerializer.Deserialize<EOD>(payload, options);
+                    if (eodData == null)
                     {
                         MessageBox.Show("Error: end of day print , payload data" + payload);
                         return;
                     }
 
-                    BelriZo.Printers.PrintEOD printer = new BelriZo.Printers.PrintEOD(eoDData);
+                    PrintEOD printer = new PrintEOD(eodData);
                     printer.Print();
                 }
                 catch (Exception ex) { MessageBox.Show("Error: printing end of day " + Environment.NewLine + ex.ToString()); }
@@ -218,7 +218,7 @@ namespace BelriZo
                 try
                 {
                     string payload = msg.GetProperty("data").GetString();
-                    CardManager cardManager = new CardManager(this.webView);
+                    CardManager cardManager = new CardManager(webView);
                     cardManager.SendToCardMachine(payload);
                 }
                 catch (Exception ex) { MessageBox.Show("Error: sending to card machine" + Environment.NewLine + ex.ToString()); }
@@ -264,7 +264,7 @@ namespace BelriZo
                     if (printerSettings.name.Equals("ignore"))
                         continue;
 
-                    BelriZo.Printers.PrintStandard printer = await BelriZo.Printers.PrintStandard.CreateAsync(receiptData.receipt, printerSettings);
+                    PrintStandard printer = await PrintStandard.CreateAsync(receiptData.receipt, printerSettings);
                     printer.Print();
                 }
             }
@@ -283,17 +283,17 @@ namespace BelriZo
             string namePrinter = settings.PrinterName;
 
             byte[] open_drawer_1 = { 27, 112, 0, 25, 250 };
-            RawPrinterHelper.SendBytesToPrinter(@namePrinter, open_drawer_1);
+            RawPrinterHelper.SendBytesToPrinter(namePrinter, open_drawer_1);
             byte[] open_drawer_2 = { 27, 112, 1, 25, 250 };
-            RawPrinterHelper.SendBytesToPrinter(@namePrinter, open_drawer_2);
+            RawPrinterHelper.SendBytesToPrinter(namePrinter, open_drawer_2);
         }
 
-        private void webView_NavigationStarting(object? sender, CoreWebView2NavigationStartingEventArgs ee)
+        private void webView_NavigationStarting(object? sender, CoreWebView2NavigationStartingEventArgs e)
         {
             try
             {
                 //check if we need to return some data
-                string url = ee.Uri;
+                string url = e.Uri;
                 // The check is case-insensitive on the whole URL. If the URL contains no "data=",
                 // indexing throws before Cancel is set and navigation goes ahead.
                 if (url.ToLower().Contains("store") && url.ToLower().Contains("data"))
@@ -302,7 +302,7 @@ namespace BelriZo
                     var dataString = query[1];
 
                     //Prevent the WebView from navigating to the URL
-                    ee.Cancel = true;
+                    e.Cancel = true;
                 }
             }
             catch (Exception)

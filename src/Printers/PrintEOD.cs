@@ -38,11 +38,11 @@ namespace BelriZo.Printers
             _printDoc.PrintPage += PrintDoc_PrintReceipt;
         }
 
-        public PrintEOD(EOD eOD)
+        public PrintEOD(EOD eod)
         {
             _printDoc = new PrintDocument();
             _printDoc.PrintPage += PrintDoc_PrintReceipt;
-            _eod = eOD;
+            _eod = eod;
         }
 
         /// <summary>
