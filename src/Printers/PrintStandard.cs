@@ -110,24 +110,24 @@ namespace BelriZo.Printers
 
             string[] words = value.Split(' ');
 
-            string tmp = string.Empty;
+            string chunk = string.Empty;
 
             foreach (string word in words)
             {
-                if (tmp.Length + word.Length < 28)
+                if (chunk.Length + word.Length < 28)
                 {
-                    tmp += " " + word;
+                    chunk += " " + word;
                 }
                 else
                 {
-                    chunks.Add(tmp);
-                    tmp = " " + word;
+                    chunks.Add(chunk);
+                    chunk = " " + word;
                 }
             }
 
-            if (tmp.Length > 0)
+            if (chunk.Length > 0)
             {
-                chunks.Add(tmp);
+                chunks.Add(chunk);
             }
 
             return chunks;
@@ -297,9 +297,9 @@ namespace BelriZo.Printers
 
                         // Instruction, common option and note lines advance first and then draw.
                         // After them yPos still sits on the last drawn line.
-                        List<string> chunks2 = GetChunks(instruction.description);
+                        List<string> instructionChunks = GetChunks(instruction.description);
 
-                        foreach (string chunk in chunks2)
+                        foreach (string chunk in instructionChunks)
                         {
                             PrintLine(ref e, "");
                             PrintPlainLine(ref e, chunk, xPos + 25, yPos);
@@ -309,11 +309,11 @@ namespace BelriZo.Printers
 
                 if (row.commonOptions.Any())
                 {
-                    foreach (string instruction in row.commonOptions)
+                    foreach (string commonOption in row.commonOptions)
                     {
-                        List<string> chunks2 = GetChunks(instruction);
+                        List<string> commonOptionChunks = GetChunks(commonOption);
 
-                        foreach (string chunk in chunks2)
+                        foreach (string chunk in commonOptionChunks)
                         {
                             PrintLine(ref e, "");
                             // Common options are indented 10 rather than 25.
@@ -388,10 +388,8 @@ namespace BelriZo.Printers
             else if (_receipt.transactionType == "Collection")
             {
                 PrintLine(ref e, string.Empty);
-                {
-                    PrintDelivery(ref e, _receipt.customer.name);
-                    PrintDelivery(ref e, _receipt.customer.telephone);
-                }
+                PrintDelivery(ref e, _receipt.customer.name);
+                PrintDelivery(ref e, _receipt.customer.telephone);
             }
             else if (_receipt.table.Length > 0)
             {
