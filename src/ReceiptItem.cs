@@ -1,5 +1,3 @@
-using static BelriZo.AppInit;
-
 namespace BelriZo
 {
     public class ReceiptItem

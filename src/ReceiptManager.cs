@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using static BelriZo.AppInit;
 
 namespace BelriZo
 {

@@ -1,6 +1,3 @@
-using System.Text.Json;
-using BelriZo;
-
 namespace BelriZo
 {
     public class SaleCommand
